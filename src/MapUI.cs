@@ -534,7 +534,7 @@ public class MapUI : MonoBehaviour
 			// Convert for action building
 			if (m_currentPath != null)
 			{
-				cp = new Point(cp.X, floorHeight - 1 - cp.Y);
+				cp = new Point(cp.X, floorHeight - cp.Y);
 				for (int i = 0; i < m_currentPath.Path.Count; i++)
 				{
 					m_currentPath.Path[i] = new Point(m_currentPath.Path[i].X, floorHeight - m_currentPath.Path[i].Y);

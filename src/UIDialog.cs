@@ -1,0 +1,7 @@
+using UnityEngine;
+using System;
+
+public class UIDialog : MonoBehaviour
+{
+	public Action OnDone;
+}
