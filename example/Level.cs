@@ -30,6 +30,7 @@ public static class Level
 			UnityEngine.Object.Destroy(g);
 
 		Game.CurrentMode = GameMode.Adventure;
+		Time.time = 0;
 
 		GameObject dungeonObject = new GameObject("Dungeon");
 		Dungeon = dungeonObject.AddComponent<Dungeon>();
@@ -205,10 +206,10 @@ public static class Level
 		return GUI.Calls.Select(Describe).ToList();
 	}
 
-	// A click on map cell (x, row) of the map's screen
-	public static List<string> ClickCell(float time, int x, int row)
+	// A frame with the mouse over map cell (x, row) of the map's screen
+	public static List<string> AtCell(float time, int x, int row, int button = -1)
 	{
-		return Frame(time, MapX + x * Spacing + 1, MapY + row * Spacing + 1, 0);
+		return Frame(time, MapX + x * Spacing + 1, MapY + row * Spacing + 1, button);
 	}
 
 	static string Describe(GUICall c)
