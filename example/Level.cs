@@ -14,7 +14,6 @@ public static class Level
 	public static Creature MonsterDetector;
 	public static Creature SecretDetector;
 	public static MissionManager Missions;
-	public static MessageLog Log;
 	public static MapJammer Jammer;
 	public static Switch Switch;
 	public static Character Hero;
@@ -77,11 +76,11 @@ public static class Level
 		Missions.MissionText = "Find the exit of the tower.";
 		manager.AddComponent<TurnManager>();
 
-		Log = new GameObject("MessageLog").AddComponent<MessageLog>();
-		Log.Lifetime = 4;
-		Log.Position = new Vector2(8, 0);
-		Log.LineHeight = 12;
-		Log.LineSpacing = 12;
+		MessageLog log = new GameObject("MessageLog").AddComponent<MessageLog>();
+		log.Lifetime = 4;
+		log.Position = new Vector2(8, 0);
+		log.LineHeight = 12;
+		log.LineSpacing = 12;
 
 		MonsterDetector = Member("Detect Monsters");
 		SecretDetector = Member("Detect Secrets");
@@ -101,11 +100,7 @@ public static class Level
 		Hero.Info.State["StepsTaken"] = 12;
 		Hero.Info.State["Value"] = 40;
 
-		foreach (string method in new[] { "Awake", "Start" })
-		{
-			foreach (GameObject g in UnityEngine.Object.FindObjectsOfType<GameObject>())
-				g.SendMessage(method);
-		}
+		Send("Awake", "Start");
 
 		// The map stays closed until the game opens it
 		Map.enabled = false;
@@ -194,16 +189,22 @@ public static class Level
 		Input.keyDown = key;
 		GUI.Calls.Clear();
 
-		foreach (string method in new[] { "Update", "OnGUI" })
-		{
-			foreach (GameObject g in UnityEngine.Object.FindObjectsOfType<GameObject>())
-				g.SendMessage(method);
-		}
+		Send("Update", "OnGUI");
 
 		if (onGUI != null)
 			onGUI();
 
 		return GUI.Calls.Select(Describe).ToList();
+	}
+
+	// Calls each method in turn on every object, as the engine does
+	static void Send(params string[] methods)
+	{
+		foreach (string method in methods)
+		{
+			foreach (GameObject g in UnityEngine.Object.FindObjectsOfType<GameObject>())
+				g.SendMessage(method);
+		}
 	}
 
 	// A frame with the mouse over map cell (x, row) of the map's screen

@@ -29,8 +29,6 @@ namespace UnityEngine
 				g.m_components.Clear();
 				GameObject.s_objects.Remove(g);
 			}
-			else
-				((Component)o).gameObject.m_components.Remove((Component)o);
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object
