@@ -376,6 +376,8 @@ public class MapUI : MonoBehaviour
 				GUI.color = (s.State ? SwitchOn : SwitchOff);
 				DrawIcon(m_switches[(int)(s.Dir)], scp);
 			}
+
+			GUI.color = Color.white;
 		}
 
 		int towerFloor = m_dungeon.GetTowerFloorIndex(m_currentTower, m_currentFloor);

@@ -20,12 +20,20 @@ public class MessageLogUI : UIDialog
 	float[] m_cachedHeights;
 	float[] m_cachedOffsets;
 
+	Action<LogMessage> m_onNewMessage;
+
 	void Start()
 	{
 		m_log = Dungeon.Instance.History.Messages.ConvertAll(l => l.Text);
 		m_log.Reverse();
 
-		MessageLog.Instance.OnNewMessage += (LogMessage msg) => { m_log.Insert(0, msg.Text); };
+		m_onNewMessage = (LogMessage msg) => { m_log.Insert(0, msg.Text); };
+		MessageLog.Instance.OnNewMessage += m_onNewMessage;
+	}
+
+	void OnDestroy()
+	{
+		MessageLog.Instance.OnNewMessage -= m_onNewMessage;
 	}
 
 	void OnGUI()

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Reflection;
 using Xunit;
 
 // The message log, its status lines and history dialog, the info list and the flash, on the example's level
@@ -56,6 +57,7 @@ public class MessageTests
 		Level.Load();
 		for (int i = 1; i <= 5; i++)
 			MessageLog.AddMessage("M" + i);
+		int listeners = Listeners();
 		MessageLogUI log = Level.OpenLog();
 		bool done = false;
 		log.OnDone = () => done = true;
@@ -76,6 +78,12 @@ public class MessageTests
 		Level.Frame(0.5f, 300, 200, 0);
 		Assert.True(done);
 		Assert.Null(GameObject.Find("MessageLogUI"));
+		Assert.Equal(listeners, Listeners());
+	}
+
+	static int Listeners()
+	{
+		return ((System.Delegate)typeof(MessageLog).GetField("OnNewMessage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MessageLog.Instance)).GetInvocationList().Length;
 	}
 
 	[Fact]

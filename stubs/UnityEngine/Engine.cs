@@ -25,6 +25,7 @@ namespace UnityEngine
 			o.m_destroyed = true;
 			if (o is GameObject g)
 			{
+				g.m_components.OfType<Behaviour>().ToList().ForEach(b => b.Call("OnDestroy"));
 				g.m_components.ForEach(c => c.m_destroyed = true);
 				g.m_components.Clear();
 				GameObject.s_objects.Remove(g);
