@@ -247,14 +247,13 @@ public class MapUI : MonoBehaviour
 					{
 						if ((cell.Doors & (1 << j)) != 0)
 						{
-							Point test = gp;
 							DungeonGenerator.Direction dir = (DungeonGenerator.Direction)j;
 							if ((dir == DungeonGenerator.Direction.East) || (dir == DungeonGenerator.Direction.West))
 								dir = DungeonGenerator.Map.GetOppositeDirection(dir);
 
 							Point dest = currentMap.MoveTo(gp, DungeonGenerator.Map.GetOppositeDirection(dir));
 
-							if (((origin == test) && (other == dest)) || (other == test && origin == dest))
+							if (((origin == gp) && (other == dest)) || (other == gp && origin == dest))
 							{
 								if (md.IsOpen)
 									secretDoorWallBitmask |= (1 << j);
@@ -347,7 +346,7 @@ public class MapUI : MonoBehaviour
 
 			if (index != -1)
 			{
-				if (m_grid.HasVisited(new Point(floorTower * (floorWidth + 1) + mp.X, floor * (floorHeight + 1) + floorHeight - mp.Y - 1)))
+				if (m_grid.HasVisited(gp))
 					DrawIcon(index, mp);
 			}
 		}
@@ -411,7 +410,7 @@ public class MapUI : MonoBehaviour
 		}
 
 		// Draw monsters
-		if ((ShowMonsters || detectMonsterCreature != null))
+		if (ShowMonsters || detectMonsterCreature != null)
 		{
 			Transform mons = m_dungeon.GetMonsters(m_dungeon.GetTowerFloorIndex(m_currentTower, m_currentFloor));
 			foreach (Transform m in mons)
@@ -600,8 +599,8 @@ public class MapUI : MonoBehaviour
 
 					if (exits.Contains(prev) && exits.Contains(ng))
 					{
-						UnityEngine.Debug.LogWarning("Moving from teleporter   " + curPos + " to " + next + " : Pass");
-						UnityEngine.Debug.LogWarning("Moving from teleporter G " + g + " to " + ng + " : Pass");
+						Debug.LogWarning("Moving from teleporter   " + curPos + " to " + next + " : Pass");
+						Debug.LogWarning("Moving from teleporter G " + g + " to " + ng + " : Pass");
 
 						actions.Add(new UserAction() { action = UserActions.Idle });
 					}
