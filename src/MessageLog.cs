@@ -43,9 +43,7 @@ public class MessageLog : MonoBehaviour
 
 	public static void SetStatus(string status)
 	{
-		List<string> temp = new List<string>();
-		temp.Add(status);
-		Instance.SetStatusText(temp, Color.white);
+		Instance.SetStatusText(new List<string> { status }, Color.white);
 	}
 
 	public static void SetStatus(List<string> status)
@@ -55,9 +53,7 @@ public class MessageLog : MonoBehaviour
 
 	public static void SetStatus(string status, Color color)
 	{
-		List<string> temp = new List<string>();
-		temp.Add(status);
-		Instance.SetStatusText(temp, color);
+		Instance.SetStatusText(new List<string> { status }, color);
 	}
 
 	public static void ClearStatus()
